@@ -162,12 +162,6 @@ namespace RCAddInShapeJoinCS
 
       Command command = (Command)sender;
 
-      // 変更されたパラメータIDを取得します。
-      int paramID = e.ParameterID;
-
-      // 変更されたパラメータを取得します。
-      ParameterItem changeParameterItem = command.GetParameterItemByID(paramID);
-
       ShapeParameterItem shapeParameterItem0 = (ShapeParameterItem)command.GetParameterItemByID(0);
 
       if (shapeParameterItem0.IsEmpty) return;
@@ -221,7 +215,6 @@ namespace RCAddInShapeJoinCS
     {
 
       Document doc = ActiveDocument;
-      Drawing drw = doc.CurrentDrawing;
 
       Shape[] shapeList = { shape0, shape1 };
       ArrayList pointArray0 = new ArrayList();
@@ -330,7 +323,6 @@ namespace RCAddInShapeJoinCS
       {
         PolylineShape polyLineShape = (PolylineShape)shape;
         Point2d[] pointList = polyLineShape.Points;
-        int pointCount = pointList.Length;
 
         pointArray.AddRange(pointList);
         return true;

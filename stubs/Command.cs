@@ -20,13 +20,7 @@ namespace RootPro.RootProCAD.Command
 
   public class CommandParameterChangedEventArgs : EventArgs
   {
-    public readonly int ParameterID;
     public CommandState CommandState;
-
-    public CommandParameterChangedEventArgs(int parameterID)
-    {
-      ParameterID = parameterID;
-    }
   }
 
   public class CommandManager
@@ -121,9 +115,9 @@ namespace RootPro.RootProCAD.Command
       if (End != null) End(this, EventArgs.Empty);
     }
 
-    internal void RaiseParameterChanged(int id)
+    internal void RaiseParameterChanged()
     {
-      CommandParameterChangedEventArgs e = new CommandParameterChangedEventArgs(id);
+      CommandParameterChangedEventArgs e = new CommandParameterChangedEventArgs();
       if (ParameterChanged != null) ParameterChanged(this, e);
       CommandState = e.CommandState;
     }
@@ -192,13 +186,13 @@ namespace RootPro.RootProCAD.Command
     {
       Shape = new SelectedShape(shape, layout);
       ReferencePoint = refPoint;
-      command.RaiseParameterChanged(ID);
+      command.RaiseParameterChanged();
     }
 
     public void SetEmpty()
     {
       Shape = null;
-      command.RaiseParameterChanged(ID);
+      command.RaiseParameterChanged();
     }
   }
 }
