@@ -189,13 +189,13 @@ namespace RCAddInShapeJoinCS
       {
 
         // 新図形のシートを取得
-        Drawing newShapeLayout = newShape.Drawing;
+        Drawing newShapeDrawing = newShape.Drawing;
 
         // パラメータ変更イベント解除
         command.ParameterChanged -= new CommandParameterChangedEventHandler(command_ParameterChanged);
 
         // 新図形に置き換え
-        shapeParameterItem0.SetShape(newShape, newShapeLayout.Layouts[0], newShape.Points[0]);
+        shapeParameterItem0.SetShape(newShape, newShapeDrawing.Layouts[0], newShape.Points[0]);
         shapeParameterItem1.SetEmpty();
 
         // パラメータ変更イベント設定
